@@ -72,6 +72,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
@@ -144,6 +145,7 @@ namespace UnityEngine
             }
         }
 
+        public int childCount => children.Count;
         public Vector3 localPosition { get; set; }
 
         /// <summary>A child follows its parent's position; rotations are not inherited.</summary>
