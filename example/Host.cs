@@ -88,8 +88,10 @@ public static class Host
         Mouse(turn / axes.First(c => c.Name.Contains("Pan")).Input.Gain, tilt / axes.First(c => c.Name.Contains("Tilt")).Input.Gain);
     }
 
+    /// <summary>A click selects what it clicks, as the event system does.</summary>
     public static string Click(string name) => Pointer(name, o =>
     {
+        EventSystem.current.SetSelectedGameObject(o);
         if (o.TryGetComponent(out Button button))
             button.onClick.Invoke();
         o.GetComponent<IPointerClickHandler>()?.OnPointerClick(new PointerEventData(EventSystem.current));
@@ -111,9 +113,11 @@ public static class Host
         }
     });
 
+    /// <summary>Enter ends the field's editing and submits its text.</summary>
     public static string Submit(string name) => Pointer(name, o =>
     {
         var field = o.GetComponent<TMP_InputField>();
+        EventSystem.current.SetSelectedGameObject(null);
         field.onSubmit.Invoke(field.text);
     });
 

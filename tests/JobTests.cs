@@ -336,6 +336,8 @@ public class JobTests
         var labels = new[] { ("Navigation", "NaviStatus"), ("Oscelograph", "EchoStatus"), ("CircleLever", "OchlStatus"), ("Lever", "PlesStatus"), ("ElectricBox", "PowerStatus") };
         Assert.All(labels, l => Assert.Equal(Broken(l.Item1), Shown(l.Item2)));
         Assert.True(Shown("PlesStatus"));
+        Use("Lever");
+        Assert.False(Shown("PlesStatus"));
     }
 
     [Fact]
