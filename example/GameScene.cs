@@ -131,6 +131,7 @@ public static class GameScene
 
         var radio = Machine<Radio>("Radio", 292.5f);
         Set(radio, ("_audioSource", Sound(radio.gameObject, "RadioMusic")));
+        radio.GetComponent<AudioSource>().loop = true;
         Machine<TestInteractable>("TestInteractable", 337.5f);
 
         TMP_Text Status(string name, string text)

@@ -339,22 +339,26 @@ namespace UnityEngine
         public float GetFloat(string name) => _floats.GetValueOrDefault(name);
     }
 
-    /// <summary>Makes no sound: it remembers what it was told to play.</summary>
+    /// <summary>
+    /// Makes no sound: it remembers what it was told to play. A blank clip has no length, so only
+    /// a looping sound goes on playing.
+    /// </summary>
     public class AudioSource : Behaviour
     {
+        private bool _playing;
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
-        public bool isPlaying { get; private set; }
+        public bool isPlaying => _playing && loop;
         public readonly List<AudioClip> played = new();
 
         public void Play()
         {
-            isPlaying = true;
+            _playing = true;
             played.Add(clip);
         }
 
-        public void Stop() => isPlaying = false;
+        public void Stop() => _playing = false;
         public void PlayOneShot(AudioClip clip) => played.Add(clip);
     }
 
