@@ -31,7 +31,6 @@ public static class GameScene
     public static readonly Dictionary<string, Object> Assets = new();
 
     private static PlayerController _player;
-    private static Hud _hud;
 
     public static void Build()
     {
@@ -46,7 +45,7 @@ public static class GameScene
         Add<DeepService>(Make("DeepService"), ("_maxDepth", 1000f), ("_increaseSpeed", 5f));
         var hudObject = Make("Hud");
         var crosshair = Make("Crosshair", hudObject);
-        _hud = Add<Hud>(hudObject, ("_hud", crosshair));
+        Add<Hud>(hudObject, ("_hud", crosshair));
         Make("EventSystem").AddComponent<EventSystem>();
 
         var audio = Make("AudioManager");

@@ -50,9 +50,9 @@ public static class Host
             }
             return "unknown action: " + words[0];
         }
-        catch (Exception e) when (e is IndexOutOfRangeException or FormatException or ArgumentException or InvalidCastException)
+        catch (Exception e)
         {
-            return "cannot do that: " + e.Message;
+            return "cannot do that: " + (e.InnerException ?? e).Message;
         }
     }
 
