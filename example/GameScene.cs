@@ -129,8 +129,9 @@ public static class GameScene
             ("_buttonSound", Clip("KeyClick")), ("_stopEngineSound", Clip("EngineStop")));
 
         var radio = Machine<Radio>("Radio", 292.5f);
-        Set(radio, ("_audioSource", Sound(radio.gameObject, "RadioMusic")));
-        radio.GetComponent<AudioSource>().loop = true;
+        var music = Sound(radio.gameObject, "RadioMusic");
+        music.loop = true;
+        Set(radio, ("_audioSource", music));
         Machine<TestInteractable>("TestInteractable", 337.5f);
 
         TMP_Text Status(string name, string text)

@@ -418,19 +418,23 @@ namespace UnityEngine
         {
             Time.time += Time.deltaTime;
             InputAction.UpdateEnabled();
-            foreach (var behaviour in Behaviours().Where(b => b.started && b.gameObject.activeInHierarchy))
+            // One snapshot a frame, in execution order: no object is made during a frame, and what
+            // is destroyed meanwhile is passed over.
+            var behaviours = Objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).OrderBy(b => Order(b.GetType())).ToList();
+            IEnumerable<MonoBehaviour> Live(Func<MonoBehaviour, bool> phase) => behaviours.Where(b => !b.gameObject.destroyed && phase(b));
+            foreach (var behaviour in Live(b => b.started && b.gameObject.activeInHierarchy))
                 behaviour.ResumeCoroutines();
-            foreach (var behaviour in Behaviours().Where(b => !b.awoken && b.gameObject.activeInHierarchy))
+            foreach (var behaviour in Live(b => !b.awoken && b.gameObject.activeInHierarchy))
             {
                 behaviour.awoken = true;
                 Call(behaviour, "Awake");
             }
-            foreach (var behaviour in Behaviours().Where(b => b.awoken && !b.started && Runs(b)))
+            foreach (var behaviour in Live(b => b.awoken && !b.started && Runs(b)))
             {
                 behaviour.started = true;
                 Call(behaviour, "Start");
             }
-            foreach (var behaviour in Behaviours().Where(b => b.started && Runs(b)))
+            foreach (var behaviour in Live(b => b.started && Runs(b)))
                 Call(behaviour, "Update");
             Input.EndFrame();
             if (pendingScene is int buildIndex)
@@ -456,12 +460,6 @@ namespace UnityEngine
         }
 
         private static bool Runs(MonoBehaviour behaviour) => behaviour.enabled && behaviour.gameObject.activeInHierarchy;
-
-        /// <summary>A snapshot in execution order; what is destroyed meanwhile is passed over.</summary>
-        private static IEnumerable<MonoBehaviour> Behaviours() =>
-            Objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList()
-                .OrderBy(b => Order(b.GetType()))
-                .Where(b => !b.gameObject.destroyed);
 
         private static int Order(Type type)
         {
