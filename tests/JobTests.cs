@@ -368,6 +368,14 @@ public class JobTests
         Assert.Equal(0, Gain);
         Host.Wait(1);
         Assert.Equal(0, Gain);
+
+        Start(12);
+        Until(() => Broken("AdminComputer"));
+        Use("AdminComputer");
+        Host.Type("AdminInput", GameScene.AdminPassword);
+        Host.Submit("AdminInput");
+        Host.Wait(2);
+        Assert.Equal(0.2f + DeepService.Instance.Progress * 2, Gain, 4);
     }
 
     [Fact]

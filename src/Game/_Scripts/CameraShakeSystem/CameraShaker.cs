@@ -28,6 +28,7 @@ namespace Game._Scripts.CameraShakeSystem
         private List<CinemachineBasicMultiChannelPerlin> _shake;
 
         private bool _enabled = true;
+        private bool _shaking;
 
         private void Awake()
         {
@@ -50,8 +51,8 @@ namespace Game._Scripts.CameraShakeSystem
 
         private IEnumerator StartShake()
         {
-            // Disabling stops Update from overwriting the burst's gains.
-            Disable();
+            // While shaking, Update does not overwrite the burst's gains.
+            _shaking = true;
             _shake.ForEach(s => s.AmplitudeGain = 20);
             _shake.ForEach(s => s.FrequencyGain = 20);
             var t = 0f;
@@ -65,13 +66,15 @@ namespace Game._Scripts.CameraShakeSystem
                 t += Time.deltaTime;
                 yield return null;
             }
-            // Ends with zero gains and _enabled false. Baseline shaking resumes only after Enable.
-            Disable();
+            // Baseline shaking resumes if enabled; otherwise the gains end at zero.
+            _shaking = false;
+            if (!_enabled)
+                Disable();
         }
         
         private void Update()
         {
-            if (!_enabled)
+            if (!_enabled || _shaking)
                 return;
             
             // Example with the defaults at progress 0.5: frequency is 1 + 0.5 × 30 = 16 and
