@@ -73,6 +73,10 @@ public class JobTests
     public void OpenFaultsMultiplyTheHeatUntilTheVesselIsLost()
     {
         Start(1);
+        var heat = HeatService.Instance;
+        new GameObject("SecondHeatService").AddComponent<HeatService>();
+        Host.Wait(1 / 60f);
+        Assert.Same(heat, HeatService.Instance);
         Until(() => Open().Length >= 2);
         var (open, before) = (Open().Length, Temperature);
         Host.Wait(1 / 60f);

@@ -113,7 +113,8 @@ namespace Audio
 
         private void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }

@@ -97,7 +97,8 @@ namespace Game._Scripts.CameraShakeSystem
         
         private void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }

@@ -72,7 +72,8 @@ namespace Game._Scripts.DeepSystem
         
         private void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }

@@ -110,7 +110,8 @@ namespace Game._Scripts.HeatSystem
         
         private void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }
