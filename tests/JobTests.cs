@@ -147,6 +147,12 @@ public class JobTests
         Assert.Contains("Starting interact", Logged(() => Host.Key("E", true)));
         Assert.Contains("Stopping interact", Logged(() => Host.Mouse(22.5f, 0)));
         Assert.DoesNotContain("Stopping interact", Logged(() => Host.Key("E", false)));
+
+        Host.Key("E", true);
+        Host.Look("TestInteractable");
+        Assert.DoesNotContain("Stopping interact", Logged(() => Host.Key("E", false)));
+        Host.Key("E", true);
+        Assert.Contains("Stopping interact", Logged(() => Host.Look("Radio")));
     }
 
     [Fact]

@@ -55,7 +55,7 @@ namespace Game._Scripts.Player
         private void Update()
         {
             // FindInteractable runs first so a hold reaches only what is aimed at this frame;
-            // losing the target calls StopInteract and clears it.
+            // losing or changing the target calls StopInteract and clears it.
             FindInteractable();
             UpdateInteraction();
         }
@@ -63,9 +63,9 @@ namespace Game._Scripts.Player
 
         private void UpdateInteraction()
         {
-            if (_playerInputActions.Player.Interact.inProgress)
+            // A hold reaches only a target that got StartInteract.
+            if (_playerInputActions.Player.Interact.inProgress && _startInteract)
             {
-                _startInteract = true;
                 _interactable?.UpdateInteraction();
             }
         }
@@ -81,6 +81,9 @@ namespace Game._Scripts.Player
             {
                 if (hit.transform.TryGetComponent(out IInteractable interactable))
                 {
+                    // A new target stops the interaction with the old one.
+                    if (interactable != _interactable)
+                        StopInteract();
                     _interactable = interactable;
                     if (interactable.IsActive)
                     {
