@@ -85,7 +85,7 @@ public class JobTests
         Until(() => (open = Open().Length) >= 0 && Temperature > 99.5f);
         Until(() => Shown("LosePanel"));
         Assert.Empty(Open());
-        Assert.True(Temperature < 100 - 10 * open);
+        Assert.InRange(Temperature, 100 - 10 * open, 101 - 10 * open);
         Assert.Equal("Lose", Played("Sfx"));
         Assert.False(Shown("Terminal") || HeatService.Instance.Enabled);
         Assert.Equal((CursorLockMode.None, true), (Cursor.lockState, Cursor.visible));

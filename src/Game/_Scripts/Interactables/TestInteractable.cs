@@ -22,7 +22,7 @@ namespace Game._Scripts.Interactables
         }
 
         /// <summary>
-        /// Releasing interact finishes the event whether or not one was active.
+        /// Releasing interact finishes the event if one is active.
         /// </summary>
         public override bool StopInteract()
         {

@@ -22,7 +22,7 @@ namespace Game._Scripts.Interactions
             float decreaseTemperature)
         {
             _happenEvent = new HappenEvent(sender, multiplier, curve, timeToCheck, decreaseTemperature);
-            // Every instance subscribes, so one Fired finishes the event on all of them.
+            // Every instance subscribes, so one Fired finishes every active event.
             HeatService.Instance.Fired += FinishEvent;
         }
 
@@ -61,6 +61,11 @@ namespace Game._Scripts.Interactions
 
         protected void FinishEvent()
         {
+            // Only an active fault is finished, so a working machine neither lowers the heat nor
+            // plays its fix.
+            if (!IsActive)
+                return;
+
             // The event is fixed before the subclass undoes its effects.
             _happenEvent.Fix();
             OnEventFinished();
