@@ -57,6 +57,12 @@ public class PlayerController : MonoBehaviour
         _inputAxisController.enabled = false;
     }
 
+    private void OnDestroy()
+    {
+        // Disabled actions no longer call back into the destroyed player.
+        _playerInputActions?.Player.Disable();
+    }
+
     private void Update()
     {
         Move();
