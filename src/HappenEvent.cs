@@ -17,7 +17,7 @@ public class HappenEvent
     private bool _eventWorking;
     private GameObject _sender;
     private float _multiplier;
-    private float _nextTikTime;
+    private float _nextTickTime;
     private float _timeToCheck;
     private float _decreaseTemperature;
 
@@ -37,7 +37,7 @@ public class HappenEvent
             return;
         }
 
-        if (Time.time < _nextTikTime)
+        if (Time.time < _nextTickTime)
         {
             return;
         }
@@ -50,14 +50,14 @@ public class HappenEvent
 
             if (UnityEngine.Random.value <= value)
             {
-                HappendEvent();
+                StartEvent();
             }
         }
         // The timer advances even while the event is active.
-        _nextTikTime = Time.time + _timeToCheck;
+        _nextTickTime = Time.time + _timeToCheck;
     }
 
-    private void HappendEvent()
+    private void StartEvent()
     {
         _eventWorking = true;
         HeatService.Instance.AddMultiplier(_sender, _multiplier);
@@ -71,7 +71,7 @@ public class HappenEvent
         _eventWorking = false;
         // Restarting the timer stops a fixed breakdown from firing again before _timeToCheck has
         // passed.
-        _nextTikTime = Time.time + _timeToCheck;
+        _nextTickTime = Time.time + _timeToCheck;
         HeatService.Instance.RemoveMultiplier(_sender);
         HeatService.Instance.Decrease(_decreaseTemperature);
     }

@@ -74,8 +74,8 @@ public class PlayerController : MonoBehaviour
 
         // Movement follows the camera's yaw only. Speed is in units per second because of
         // deltaTime.
-        Vector3 mouveVec = (GetForward() * inputVec.y + GetRight() * inputVec.x) * Time.deltaTime * _currentSpeed;
-        _characterController.Move(mouveVec);
+        Vector3 moveVec = (GetForward() * inputVec.y + GetRight() * inputVec.x) * Time.deltaTime * _currentSpeed;
+        _characterController.Move(moveVec);
     }
 
     private Vector3 GetForward()

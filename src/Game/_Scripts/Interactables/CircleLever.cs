@@ -18,7 +18,7 @@ namespace Game._Scripts.Interactables
         /// <summary>
         /// Degrees turned since the last finish, summed as absolute values.
         /// </summary>
-        private float _totalAngel;
+        private float _totalAngle;
 
 
         protected override void Awake()
@@ -62,13 +62,13 @@ namespace Game._Scripts.Interactables
             _circleLever.transform.Rotate(0, delta, 0, Space.World);
 
 
-            _totalAngel += Mathf.Abs(delta);
+            _totalAngle += Mathf.Abs(delta);
             // The sum is kept across releases, so the turn may be done in several holds; it resets
             // only after a finish.
-            if (_totalAngel >= 360f)
+            if (_totalAngle >= 360f)
             {
                 FinishEvent();
-                _totalAngel = 0;
+                _totalAngle = 0;
             }
         }
 
