@@ -9,14 +9,14 @@ public class Death : MonoBehaviour
 
     private void Update()
     {
-        float enemyValue = HeatService.Instance.Temperature;
+        float temperature = HeatService.Instance.Temperature;
 
         // With _extraValue 50 and MaxTemperature 100, a temperature of 75 gives alpha 0.5. At or
         // below 50 the numerator is not positive, so alpha clamps to 0.
         float currentExtra = 0;
-        if (enemyValue > _extraValue)
+        if (temperature > _extraValue)
         {
-            currentExtra = enemyValue;
+            currentExtra = temperature;
         }
 
         Color color = _image.color;
