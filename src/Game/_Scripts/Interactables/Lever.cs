@@ -55,8 +55,7 @@ namespace Game._Scripts.Interactables
             _steamFromPipe.SetActive(false);
             PlayLoweredAnimation();
             // The AudioSource is fetched on each press; _objectSoundLever must carry one.
-            var objectAudioSource = _objectSoundLever.GetComponent<AudioSource>();
-            objectAudioSource.Play();
+            _objectSoundLever.GetComponent<AudioSource>().Play();
         }
 
         private void PlayLoweredAnimation()
